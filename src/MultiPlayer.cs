@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using L77Unity;
 using P31RestKit;
-using OldPrime31;
 
 public class MultiPlayer : MonoBehaviour
 {
@@ -63,7 +62,7 @@ public class MultiPlayer : MonoBehaviour
 		SharpConnect.Connector.onMes += this.OnMessage;
 		SharpConnect.Connector.onDis += this.OnDisconnect;
 
-		bool result =  Connection.Connect("fs2.gameserver.example", 54321);
+		bool result =  Connection.Connect(Setting.serverHost, Setting.serverPort);
 		if(result)
 		{
 			Packet dataPacket = new Packet("login");
@@ -129,6 +128,7 @@ public class MultiPlayer : MonoBehaviour
 	public void CreateInvitation(string deviceId)
 	{
 		Debug.Log("create invitation");
+		inviteTo = deviceId;
 		Packet dataPacket = new Packet("create_invitation");
 		dataPacket.Set("invite_id", deviceId);
 		dataPacket.Set("room_id", roomId.ToString());

@@ -503,9 +503,8 @@ public class MultiPlayerMenu : MonoBehaviour
 			int number = Int32.Parse(textLabel.text);
 			if(number<maxValue)
 			{
-				// Integer division makes the step zero when maxValue is smaller than fpc, e.g. 20
-				// / 37 = 0, so the label stays below maxValue and the animation never finishes.
-				number+=(maxValue/fpc);
+				// The step is at least 1, so a stake smaller than fpc still fills the pot.
+				number+=Mathf.Max(1, maxValue/fpc);
 				if(number>maxValue)
 				{
 					number = maxValue;
@@ -528,9 +527,8 @@ public class MultiPlayerMenu : MonoBehaviour
 			int number = Int32.Parse(textLabel.text);
 			if(number>0)
 			{
-				// Same integer step as the increase: with currentValue 100 and fpc 37 the label
-				// drops by 2 per frame, clamped at 0 below.
-				number-=(currentValue/fpc);
+				// Same step as the increase, clamped at 0 below.
+				number-=Mathf.Max(1, currentValue/fpc);
 				if(number<0)
 				{
 					number = 0;

@@ -89,7 +89,7 @@ public class ReplaysScript : MonoBehaviour {
 	}
 	
 	void BtnDelete() {
-		MessageBox.Show("DConfirm",MessageBoxType.YesNo,AlertType.Question);
+		MessageBox.Show(Localization.Get("DConfirm"),MessageBoxType.YesNo,AlertType.Question);
 		MessageBox.messageOk += ConfirmOk;
 	}
 	

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GameButton : MonoBehaviour
+{
+	public void LoadLevel(string levelName)
+	{
+		Application.LoadLevel(levelName);
+	}
+}

@@ -1,0 +1,4 @@
+public enum MenuPages
+{
+	Main, MultiPlayer, Loading, Searching, GameModes
+}

@@ -1,0 +1,4 @@
+public enum MessageBoxType
+{
+	OnlyOk, YesNo, OkCancel, Wait
+}

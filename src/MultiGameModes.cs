@@ -1,0 +1,4 @@
+public enum MultiGameModes
+{
+	Skill, Target, Dribbling
+}

@@ -1,0 +1,4 @@
+public enum SalePackage
+{
+	None
+}

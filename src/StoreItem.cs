@@ -1,0 +1,4 @@
+public class StoreItem
+{
+	public int opened = 0;
+}

@@ -1,0 +1,5 @@
+public class TournamentMatch
+{
+	public PlayerInfo playerA;
+	public PlayerInfo playerB;
+}
