@@ -101,7 +101,12 @@ public static class Program
 	static object Value(string text, Type type)
 	{
 		if (type == typeof(GameObject))
-			return GameObject.Find(text.TrimStart('@'));
+		{
+			GameObject go = GameObject.Find(text.TrimStart('@'));
+			if (go == null)
+				Console.WriteLine("no active object " + text);
+			return go;
+		}
 		if (type.IsEnum)
 			return Enum.Parse(type, text);
 		return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
