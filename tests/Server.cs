@@ -46,6 +46,17 @@ public sealed class Server : IDisposable
 		return line;
 	}
 
+	/// <summary>Whether the client closed the connection, after any lines it still sent.</summary>
+	public bool ReadsEnd()
+	{
+		Accept();
+		string line;
+		while ((line = reader.ReadLine()) != null)
+		{
+		}
+		return true;
+	}
+
 	public void Send(string line)
 	{
 		Accept();
