@@ -1,8 +1,9 @@
 using System;
 using System.Collections;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using P31RestKit;
 using UnityEngine;
 
@@ -10,8 +11,8 @@ using UnityEngine;
 public sealed class Server : IDisposable
 {
 	readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+	readonly StringBuilder pending = new StringBuilder();
 	TcpClient client;
-	StreamReader reader;
 
 	public Server()
 	{
@@ -22,18 +23,36 @@ public sealed class Server : IDisposable
 
 	void Accept()
 	{
-		if (client != null)
-			return;
-		client = listener.AcceptTcpClient();
-		client.ReceiveTimeout = 5000;
-		reader = new StreamReader(client.GetStream());
+		if (client == null)
+			client = listener.AcceptTcpClient();
 	}
 
-	/// <summary>The next line the client sent, decoded.</summary>
+	/// <summary>Takes what the client sent; runs a frame and waits a little when nothing came. False once the client closed.</summary>
+	bool Receive()
+	{
+		if (client.Available > 0)
+		{
+			byte[] data = new byte[client.Available];
+			pending.Append(Encoding.UTF8.GetString(data, 0, client.GetStream().Read(data, 0, data.Length)));
+			return true;
+		}
+		if (client.Client.Poll(0, SelectMode.SelectRead))
+			return false;
+		Thread.Sleep(5);
+		Engine.Frame(0.02f);
+		return true;
+	}
+
+	/// <summary>The next line the client sent, decoded, running frames until it comes.</summary>
 	public Hashtable Read()
 	{
 		Accept();
-		return (Hashtable)Json.jsonDecode(reader.ReadLine());
+		for (int i = 0; i < 1000 && !pending.ToString().Contains("\n"); i++)
+			if (!Receive())
+				break;
+		string text = pending.ToString();
+		pending.Remove(0, text.IndexOf('\n') + 1);
+		return (Hashtable)Json.jsonDecode(text.Substring(0, text.IndexOf('\n')));
 	}
 
 	/// <summary>Reads lines until one of the type comes.</summary>
@@ -46,21 +65,20 @@ public sealed class Server : IDisposable
 		return line;
 	}
 
-	/// <summary>Whether the client closed the connection, after any lines it still sent.</summary>
+	/// <summary>Whether the client closes the connection, after any lines it still sent.</summary>
 	public bool ReadsEnd()
 	{
 		Accept();
-		string line;
-		while ((line = reader.ReadLine()) != null)
-		{
-		}
-		return true;
+		for (int i = 0; i < 1000; i++)
+			if (!Receive())
+				return true;
+		return false;
 	}
 
 	public void Send(string line)
 	{
 		Accept();
-		byte[] data = System.Text.Encoding.UTF8.GetBytes(line.Replace('\'', '"') + "\n");
+		byte[] data = Encoding.UTF8.GetBytes(line.Replace('\'', '"') + "\n");
 		client.GetStream().Write(data, 0, data.Length);
 	}
 
