@@ -92,6 +92,8 @@ public static class Program
 			object[] values = new object[args.Length];
 			for (int i = 0; i < args.Length; i++)
 				values[i] = Value(args[i], parameters[i].ParameterType);
+			if (values.Contains(null))
+				return;
 			Engine.Call(mb, method, values);
 		}
 		if (!found)
