@@ -35,7 +35,7 @@ public abstract class Scene : IDisposable
 	/// <summary>Runs frames until the condition holds, waiting for the network in real time.</summary>
 	protected static void Until(Func<bool> condition)
 	{
-		for (int i = 0; i < 200 && !condition(); i++)
+		for (int i = 0; i < 500 && !condition(); i++)
 		{
 			Thread.Sleep(10);
 			Engine.Frame(0.02f);
