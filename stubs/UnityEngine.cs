@@ -596,7 +596,7 @@ namespace UnityEngine
 		public static int Range(int min, int max) { return random.Next(min, max); }
 	}
 
-	public class HideInInspector : Attribute { }
+	public class HideInInspectorAttribute : Attribute { }
 
 	public struct Vector2
 	{
