@@ -22,12 +22,14 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !Dead(o); }
 
-		public static Object Instantiate(Object original) { return Instantiate(original, Vector3.zero, Quaternion.identity); }
+		public static Object Instantiate(Object original) { return Instantiate(original, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, (Vector3?)position); }
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		static Object Instantiate(Object original, Vector3? position)
 		{
 			GameObject copy = Engine.Owner(original).Clone(null);
-			copy.transform.localPosition = position;
+			if (position.HasValue)
+				copy.transform.localPosition = position.Value;
 			Engine.Awaken(copy);
 			return original is GameObject ? copy : copy.GetComponent(original.GetType());
 		}
@@ -581,7 +583,7 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float deltaTime = 1 / 30f, time, timeScale = 1, realtimeSinceStartup;
+		public static float deltaTime = 1 / 30f, time, realtimeSinceStartup;
 	}
 
 	public static class Mathf
