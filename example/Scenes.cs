@@ -92,9 +92,9 @@ public static class Scenes
 		multi.headerSprite = At(multi.searchingMenu, "Header/Sprite").AddComponent<UISprite>();
 		multi.headerLabel = Label(multi.searchingMenu, "Header/Label");
 		multi.playerProfile = At(multi.searchingMenu, "PlayerProfile");
-		multi.playerRoomCostLabel = Label(multi.playerProfile, "RoomCostLabel");
+		multi.playerRoomCostLabel = Label(multi.playerProfile, "RoomCostLabel", "0");
 		multi.opponentProfile = At(multi.searchingMenu, "OpponentProfile", false);
-		multi.opponentRoomCostLabel = Label(multi.opponentProfile, "RoomCostLabel");
+		multi.opponentRoomCostLabel = Label(multi.opponentProfile, "RoomCostLabel", "0");
 		Label(multi.opponentProfile, "PlayerName");
 		Label(multi.opponentProfile, "LevelStar/LevelNo");
 		At(multi.opponentProfile, "Flag").AddComponent<UITexture>();

@@ -30,6 +30,13 @@ public class InvitationTests : Online
 		Tap("MessageBox", "BtnOk");
 		server.Read("accept_invitation");
 		Assert.Equal("Waiting for the other player...", Text("MessageBox/window/label"));
+
+		// The invited player never tapped a room: the stake labels count down from the scene's text.
+		server.Send(GameInfo("game_info", Players));
+		Until(() => Player.CurrentGame != null);
+		Frames(7);
+		server.Read("ready");
+		Assert.False(Logged("Exception"));
 	}
 
 	[Fact]
