@@ -358,9 +358,10 @@ public class MultiPlayer : MonoBehaviour
 		Hashtable playerA = (Hashtable)hashQua1["playerA"];
 		Hashtable playerB = (Hashtable)hashQua1["playerB"];
 		tournament.qua1 = new TournamentMatch();
-		tournament.qua1.playerA = tournament.players[Security.getString(playerA["id"])];
+		// Each slot holds its own copy of the player, so a later round's isWinner leaves this round's as it is.
+		tournament.qua1.playerA = tournament.players[Security.getString(playerA["id"])].Copy();
 		tournament.qua1.playerA.isWinner = Security.getBool(playerA["isWinner"]);
-		tournament.qua1.playerB = tournament.players[Security.getString(playerB["id"])];
+		tournament.qua1.playerB = tournament.players[Security.getString(playerB["id"])].Copy();
 		tournament.qua1.playerB.isWinner = Security.getBool(playerB["isWinner"]);
 		// Sending UI...
 		TournamentUI.SetQua1A(tournament.qua1.playerA);
@@ -370,9 +371,9 @@ public class MultiPlayer : MonoBehaviour
 		playerA = (Hashtable)hashQua2["playerA"];
 		playerB = (Hashtable)hashQua2["playerB"];
 		tournament.qua2 = new TournamentMatch();
-		tournament.qua2.playerA = tournament.players[Security.getString(playerA["id"])];
+		tournament.qua2.playerA = tournament.players[Security.getString(playerA["id"])].Copy();
 		tournament.qua2.playerA.isWinner = Security.getBool(playerA["isWinner"]);
-		tournament.qua2.playerB = tournament.players[Security.getString(playerB["id"])];
+		tournament.qua2.playerB = tournament.players[Security.getString(playerB["id"])].Copy();
 		tournament.qua2.playerB.isWinner = Security.getBool(playerB["isWinner"]);
 		// Sending UI...
 		TournamentUI.SetQua2A(tournament.qua2.playerA);
@@ -382,9 +383,9 @@ public class MultiPlayer : MonoBehaviour
 		playerA = (Hashtable)hashQua3["playerA"];
 		playerB = (Hashtable)hashQua3["playerB"];
 		tournament.qua3 = new TournamentMatch();
-		tournament.qua3.playerA = tournament.players[Security.getString(playerA["id"])];
+		tournament.qua3.playerA = tournament.players[Security.getString(playerA["id"])].Copy();
 		tournament.qua3.playerA.isWinner = Security.getBool(playerA["isWinner"]);
-		tournament.qua3.playerB = tournament.players[Security.getString(playerB["id"])];
+		tournament.qua3.playerB = tournament.players[Security.getString(playerB["id"])].Copy();
 		tournament.qua3.playerB.isWinner = Security.getBool(playerB["isWinner"]);
 		// Sending UI...
 		TournamentUI.SetQua3A(tournament.qua3.playerA);
@@ -394,9 +395,9 @@ public class MultiPlayer : MonoBehaviour
 		playerA = (Hashtable)hashQua4["playerA"];
 		playerB = (Hashtable)hashQua4["playerB"];
 		tournament.qua4 = new TournamentMatch();
-		tournament.qua4.playerA = tournament.players[Security.getString(playerA["id"])];
+		tournament.qua4.playerA = tournament.players[Security.getString(playerA["id"])].Copy();
 		tournament.qua4.playerA.isWinner = Security.getBool(playerA["isWinner"]);
-		tournament.qua4.playerB = tournament.players[Security.getString(playerB["id"])];
+		tournament.qua4.playerB = tournament.players[Security.getString(playerB["id"])].Copy();
 		tournament.qua4.playerB.isWinner = Security.getBool(playerB["isWinner"]);
 		// Sending UI...
 		TournamentUI.SetQua4A(tournament.qua4.playerA);
@@ -407,9 +408,9 @@ public class MultiPlayer : MonoBehaviour
 		playerA = (Hashtable)hashSemi1["playerA"];
 		playerB = (Hashtable)hashSemi1["playerB"];
 		tournament.sem1 = new TournamentMatch();
-		tournament.sem1.playerA = tournament.players[Security.getString(playerA["id"])];
+		tournament.sem1.playerA = tournament.players[Security.getString(playerA["id"])].Copy();
 		tournament.sem1.playerA.isWinner = Security.getBool(playerA["isWinner"]);
-		tournament.sem1.playerB = tournament.players[Security.getString(playerB["id"])];
+		tournament.sem1.playerB = tournament.players[Security.getString(playerB["id"])].Copy();
 		tournament.sem1.playerB.isWinner = Security.getBool(playerB["isWinner"]);
 		// Sending UI...
 		TournamentUI.SetSemi1A(tournament.sem1.playerA);
@@ -419,9 +420,9 @@ public class MultiPlayer : MonoBehaviour
 		playerA = (Hashtable)hashSemi2["playerA"];
 		playerB = (Hashtable)hashSemi2["playerB"];
 		tournament.sem2 = new TournamentMatch();
-		tournament.sem2.playerA = tournament.players[Security.getString(playerA["id"])];
+		tournament.sem2.playerA = tournament.players[Security.getString(playerA["id"])].Copy();
 		tournament.sem2.playerA.isWinner = Security.getBool(playerA["isWinner"]);
-		tournament.sem2.playerB = tournament.players[Security.getString(playerB["id"])];
+		tournament.sem2.playerB = tournament.players[Security.getString(playerB["id"])].Copy();
 		tournament.sem2.playerB.isWinner = Security.getBool(playerB["isWinner"]);
 		// Sending UI...
 		TournamentUI.SetSemi2A(tournament.sem2.playerA);
@@ -432,9 +433,9 @@ public class MultiPlayer : MonoBehaviour
 		playerA = (Hashtable)hashFin["playerA"];
 		playerB = (Hashtable)hashFin["playerB"];
 		tournament.fin = new TournamentMatch();
-		tournament.fin.playerA = tournament.players[Security.getString(playerA["id"])];
+		tournament.fin.playerA = tournament.players[Security.getString(playerA["id"])].Copy();
 		tournament.fin.playerA.isWinner = Security.getBool(playerA["isWinner"]);
-		tournament.fin.playerB = tournament.players[Security.getString(playerB["id"])];
+		tournament.fin.playerB = tournament.players[Security.getString(playerB["id"])].Copy();
 		tournament.fin.playerB.isWinner = Security.getBool(playerB["isWinner"]);
 		// Sending UI...
 		TournamentUI.SetFinalA(tournament.fin.playerA);

@@ -29,4 +29,9 @@ public class PlayerInfo
 		this.score = score;
 		this.avatar_url = avatarUrl;
 	}
+
+	public PlayerInfo Copy()
+	{
+		return (PlayerInfo)MemberwiseClone();
+	}
 }

@@ -57,6 +57,9 @@ public class TournamentTests : Online
 		Frames(1.2f);
 		Assert.False(Shown("GameScript/CupWin"));
 		server.Read("ready_tournament_match");
+		server.Send("{'t':'tournament_match_end','info':{'playerA':{'id':'p1','isWinner':'1'},'playerB':{'id':'x4','isWinner':'0'}}}");
+		Until(() => Shown("GameScript/CupWin"));
+		Assert.True(Shown("TournamentUI/qua1A/winner"));
 
 		server.Send(Tour("tournament_end", "p1*,p2", "x3,x4*", "x5*,x6", "x7*,0", "p1*,x4", "x5,x7*", "p1*,x7"));
 		Until(() => Shown("TournamentUI/close"));
