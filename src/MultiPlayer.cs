@@ -1133,7 +1133,7 @@ public class MultiPlayer : MonoBehaviour
 				{
 					float oran = (float)playerPhoto.height/(float)playerPhoto.width;
 					photoObj.renderer.material.SetTextureScale("_MainTex", new Vector2(oran,1));
-					photoObj.renderer.material.SetTextureOffset("_MainTex", new Vector2(oran*0.5f,0));
+					photoObj.renderer.material.SetTextureOffset("_MainTex", new Vector2((1-oran)*0.5f,0));
 				}else if(playerPhoto.width < playerPhoto.height){
 					float oran = (float)playerPhoto.width/(float)playerPhoto.height;
 					photoObj.renderer.material.SetTextureScale("_MainTex", new Vector2(1,oran));

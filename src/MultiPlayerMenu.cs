@@ -429,14 +429,15 @@ public class MultiPlayerMenu : MonoBehaviour
 		searchAnimProfile.SetActive(false);
 		TweenPosition.Begin(playerProfile, 0.2f, playerProfile.transform.localPosition - new Vector3(200,0,0));
 		TweenPosition.Begin(opponentProfile, 0.2f, opponentProfile.transform.localPosition + new Vector3(200,0,0));
-		TweenPosition.Begin(worldMap, 0.5f, worldMap.transform.position - new Vector3(0,500,0));
+		TweenPosition.Begin(worldMap, 0.5f, worldMap.transform.localPosition - new Vector3(0,500,0));
 		TweenPosition.Begin(totalCoin, 0.5f, new Vector3(0,-435,0));
 		TweenPosition.Begin(vsLabel, 0.2f, new Vector3(0,200,0));
 		Invoke("CaseAlpha",0.7f);
 		
 		// fpc is the number of frames expected in about 0.6 s at the current frame time, e.g. 0.6
-		// / 0.016 gives 37 frames; each counter then moves by its target divided by fpc per frame.
-		fpc = (int)(0.6f/Time.deltaTime);
+		// / 0.016 gives 37 frames, and at least 1 after a frame longer than 0.6 s; each counter then
+		// moves by its target divided by fpc per frame.
+		fpc = Mathf.Max(1, (int)(0.6f/Time.deltaTime));
 		CancelInvoke("SearchingAnimation");
 		// CoinAnimation moves one coin pair every 0.05 s and cancels itself once the list is
 		// empty.
