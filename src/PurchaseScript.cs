@@ -192,7 +192,7 @@ public class PurchaseScript : MonoBehaviour {
 	
 	public void BuyPack(GameObject go) {
 		string pack = go.name.ToLower();
-        ProductPurchase(pack.ToLower());
+        ProductPurchase(pack);
 		
 		googleAnalytics.LogEvent( new EventHitBuilder()
             .SetEventCategory("Purchase")
@@ -202,7 +202,7 @@ public class PurchaseScript : MonoBehaviour {
 	
 	public void BuyTicket(GameObject go) {
 		string pack = go.name.ToLower();
-		ProductPurchase(pack.ToLower());
+		ProductPurchase(pack);
 		
 		googleAnalytics.LogEvent( new EventHitBuilder()
             .SetEventCategory("Purchase")
@@ -262,7 +262,7 @@ public class PurchaseScript : MonoBehaviour {
                     if(productID == "ballcheap") {
 						UserPrefs.SetInt("Ball"+26+"_Open", 1);
                         Setting.storeBall[26].opened = 1;
-                        Setting.currentBall = (26);
+                        Setting.currentBall = 26;
                     }
                     else {
                         int no = int.Parse(productID.Substring(4));
