@@ -69,7 +69,7 @@ public class MultiPlayer : MonoBehaviour
 			dataPacket.Set("id", Setting.playerId);
 			dataPacket.Set("player_id", Setting.playerId);
 			dataPacket.Set("hash", Security.Md5Sum(Setting.playerId + "HASH_SALT_PLACEHOLDER"));
-			dataPacket.Set("version", 100.ToString());
+			dataPacket.Set("version", "100");
 			dataPacket.Set("skin", Setting.currentSkin.ToString());
 			dataPacket.Set("jersey", Setting.currentJersey.ToString());
 			dataPacket.Set("crampon", Setting.currentCrampon.ToString());
@@ -307,7 +307,7 @@ public class MultiPlayer : MonoBehaviour
 			if(Security.getString(playerA["id"]) == Setting.playerId)
 				CurrentGame.opponentPlayer.score = Security.getInt(((Hashtable)data["playerB"])["score"]);
 			else
-				CurrentGame.opponentPlayer.score = Security.getInt(((Hashtable)data["playerA"])["score"]);
+				CurrentGame.opponentPlayer.score = Security.getInt(playerA["score"]);
 			
 			
 			gameScript.ShowTheLead(Security.getScore() > CurrentGame.opponentPlayer.score); // Show orange line if first-play
