@@ -234,21 +234,21 @@ public class MultiPlayer : MonoBehaviour
 	// Tournament account properties: user_id, score, bonus, state(0: not ready, 1: ready)
 	private Dictionary<string, PlayerInfo> SetTournamentUsers(Hashtable users)
 	{
-		Dictionary<string, PlayerInfo> player = new Dictionary<string, PlayerInfo>();
+		Dictionary<string, PlayerInfo> players = new Dictionary<string, PlayerInfo>();
 		PlayerInfo none = new PlayerInfo();
 		none.id = "0";
 		none.playerName = String.Empty;
 		none.avatar_url = string.Empty;
 		none.skin = -1; // Skin: -1 is used to look NONE (to hide NONE)
 		none.rank = 0;
-		player.Add("0", none); // 0 is used for NONE....
+		players.Add("0", none); // 0 is used for NONE....
 		foreach (DictionaryEntry entry in users) 
 		{
 			Hashtable user = (Hashtable)entry.Value;
-			PlayerInfo newFriend = new PlayerInfo(Security.getString(user["id"]), Security.getString(user["name"]), Security.getString(user["facebook_id"]), Security.getString(user["country"]), Security.getInt(user["version"]), Security.getInt(user["skin"]), Security.getInt(user["jersey"]), Security.getInt(user["crampon"]), Security.getInt(user["ball"]), Security.getFloat(user["level"]), Security.getFloat(user["energy"]), Security.getInt(user["score"]), Security.getInt(user["state"]), Security.getInt(user["position"]), Security.getString(user["avatar_url"]));
-			player.Add(Security.getString(user["id"]), newFriend);
+			PlayerInfo newPlayer = new PlayerInfo(Security.getString(user["id"]), Security.getString(user["name"]), Security.getString(user["facebook_id"]), Security.getString(user["country"]), Security.getInt(user["version"]), Security.getInt(user["skin"]), Security.getInt(user["jersey"]), Security.getInt(user["crampon"]), Security.getInt(user["ball"]), Security.getFloat(user["level"]), Security.getFloat(user["energy"]), Security.getInt(user["score"]), Security.getInt(user["state"]), Security.getInt(user["position"]), Security.getString(user["avatar_url"]));
+			players.Add(Security.getString(user["id"]), newPlayer);
 		}
-		return player;
+		return players;
 	}
 
 	public void EnterTournament(int tournamentRoomId)
@@ -975,8 +975,8 @@ public class MultiPlayer : MonoBehaviour
 		{
 			for(int i=0; i<list.Count; i++)
 			{
-				Hashtable room = (Hashtable)list[i];
-				multiMenu.AddHistory(room);
+				Hashtable entry = (Hashtable)list[i];
+				multiMenu.AddHistory(entry);
 				
 			}
 		}
