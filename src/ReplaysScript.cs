@@ -36,7 +36,7 @@ public class ReplaysScript : MonoBehaviour {
 			listPrefab.name = i.ToString();
 			listPrefab.transform.parent = listOffset.transform;
 			listPrefab.transform.localPosition = new Vector3(0,i*70,0);
-			listPrefab.transform.localScale = new Vector3(1,1,1);
+			listPrefab.transform.localScale = Vector3.one;
 			listPrefab.transform.FindChild("Text").GetComponent<UILabel>().text = (i+1) + ") " + UserPrefs.GetString("Replay"+ i +"_Name");
 			hasItem = true;
 		}
